@@ -4,11 +4,11 @@ namespace SCANjob.Format
     public enum JobReadStatus
     {
         /// <summary>
-        /// Success is returned even when warnings were collected; callers read the warnings list to
-        /// tell them apart.
+        /// Success means no warnings were collected; a read with warnings is SuccessWithWarnings,
+        /// and both carry a document.
         /// </summary>
         Success,
-        PartialSuccess,
+        SuccessWithWarnings,
         FileNotFound,
         InvalidFormat,
         UnsupportedVersion,

@@ -211,7 +211,7 @@ namespace SCANjob.Format
                 ReadTransform(root.Element("Transform")));
 
             // The empty check runs after parsing, so a file whose every path was dropped for
-            // unknown or missing shapes ends as NoPaths, not PartialSuccess.
+            // unknown or missing shapes ends as NoPaths, not SuccessWithWarnings.
             if (document.IsEmpty)
             {
                 return JobReadResult.Failure(JobReadStatus.NoPaths, "the job has no paths");

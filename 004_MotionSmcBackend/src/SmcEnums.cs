@@ -20,24 +20,6 @@ namespace Motion.SmcBackend
         Unknown = 99,
     }
 
-    public enum SmcJobCommandKind
-    {
-        SetMarkSpeed,
-        Jump,
-        Line,
-        Arc,
-        SetJumpSpeed,
-        JumpMinTime,
-        Wait,
-        StartRawRecord,
-        StopRecord,
-        SetRotAndOffset,
-        PlaybackModule,
-        WaitLaserOn,
-        SetLaserPulses,
-        WriteAnalog,
-    }
-
     public enum SmcOrder
     {
         Order2,
@@ -49,14 +31,6 @@ namespace Motion.SmcBackend
         Ext1,
         Ext2,
         LaserPin,
-    }
-
-    public enum SmcPlanFailure
-    {
-        None,
-        NoDocument,
-        Empty,
-        NoSpeed,
     }
 
     public enum SmcProc

@@ -5,7 +5,6 @@ using System.Linq;
 using System.Runtime.InteropServices;
 using System.Threading;
 using Diagnostics.CallTrace;
-using SCANmotionControl;
 
 namespace Motion.SmcBackend
 {
@@ -101,7 +100,7 @@ namespace Motion.SmcBackend
                         try
                         {
                             Environment.CurrentDirectory = Path.GetDirectoryName(Path.GetFullPath(xmlPath));
-                            code = SCANmotionControl.slsc_cfg_initialize_from_file(ref handle, Path.GetFullPath(xmlPath));
+                            code = SCANmotionControl.slsc_cfg_initialize_from_file(out handle, Path.GetFullPath(xmlPath));
                         }
                         finally { Environment.CurrentDirectory = previous; }
                     }
@@ -165,9 +164,9 @@ namespace Motion.SmcBackend
                 var result = SmcResult.Of(string.Empty);
 
                 {
-                    slsc_OperationStatus signal = slsc_OperationStatus.slsc_OperationStatus_Idle;
-                    var value = Call("slsc_cfg_get_operation_status", () => SCANmotionControl.slsc_cfg_get_operation_status(handle, ref signal));
-                    if (value.Success) snapshot.Signal = signal;
+                    slsc_OperationStatus signal = slsc_OperationStatus.slsc_OperationStatus_Green;
+                    var value = Call("slsc_cfg_get_operation_status", () => SCANmotionControl.slsc_cfg_get_operation_status(handle, out signal));
+                    if (value.Success) snapshot.Signal = (SmcSignal)signal;
                     result = Keep(result, value);
                 }
 
@@ -178,9 +177,9 @@ namespace Motion.SmcBackend
                         var value = Call("slsc_ctrl_get_system_state", () => SCANmotionControl.slsc_ctrl_get_system_state(handle, system));
                         if (value.Success)
                         {
-                            snapshot.Exec = system.ExecState;
-                            snapshot.Planner = system.PlannerState;
-                            snapshot.Loader = system.LoaderState;
+                            snapshot.Exec = (SmcExec)system.ExecState;
+                            snapshot.Planner = (SmcProc)system.PlannerState;
+                            snapshot.Loader = (SmcProc)system.LoaderState;
                         }
                         result = Keep(result, value);
                     }
@@ -226,7 +225,7 @@ namespace Motion.SmcBackend
         {
             var handle = Volatile.Read(ref _handle); uint id = 0;
             var r = handle == 0 ? NotOpen("slsc_job_begin")
-                : Call("slsc_job_begin", () => SCANmotionControl.slsc_job_begin(handle, ref id));
+                : Call("slsc_job_begin", () => SCANmotionControl.slsc_job_begin(handle, out id));
             jobId = id; return r;
         }
 
@@ -260,7 +259,7 @@ namespace Motion.SmcBackend
                 var handle = _handle;
                 uint count = 0;
                 var result = Call("slsc_cfg_get_positions_size",
-                    () => SCANmotionControl.slsc_cfg_get_positions_size(handle, slsc_TransformationStep.slsc_TransformationStep_Workspace, ref count));
+                    () => SCANmotionControl.slsc_cfg_get_positions_size(handle, slsc_TransformationStep.slsc_TransformationStep_Workspace, out count));
                 size = (int)count;
                 return result;
             }
@@ -271,8 +270,8 @@ namespace Motion.SmcBackend
             lock (_gate)
             {
                 var handle = _handle;
-                slsc_ExecState state = slsc_ExecState.slsc_ExecState_Unknown;
-                var result = Call("slsc_ctrl_get_exec_state", () => SCANmotionControl.slsc_ctrl_get_exec_state(handle, ref state));
+                slsc_ExecState state = slsc_ExecState.slsc_ExecState_Idle;
+                var result = Call("slsc_ctrl_get_exec_state", () => SCANmotionControl.slsc_ctrl_get_exec_state(handle, out state));
                 exec = result.Success ? (SmcExec)state : SmcExec.Unknown;
                 return result;
             }
@@ -377,7 +376,7 @@ namespace Motion.SmcBackend
             var handle = Volatile.Read(ref _handle);
             if (handle == 0) return NotOpen("slsc_job_begin_module");
             var created = new SmcModulePin(startX, startY);
-            var result = Call("slsc_job_begin_module", () => SCANmotionControl.slsc_job_begin_module(handle, ref created.Box.Id, created.Start, asciiPath));
+            var result = Call("slsc_job_begin_module", () => SCANmotionControl.slsc_job_begin_module(handle, out created.Box.Id, created.Start, asciiPath));
             pin = created;
             return result;
         }
@@ -389,7 +388,7 @@ namespace Motion.SmcBackend
                 var handle = _handle;
                 double value = 0;
                 var result = Call("slsc_ctrl_get_job_characteristic",
-                    () => SCANmotionControl.slsc_ctrl_get_job_characteristic(handle, jobId, slsc_JobCharacteristic.slsc_JobCharacteristic_ProgramTime, ref value));
+                    () => SCANmotionControl.slsc_ctrl_get_job_characteristic(handle, jobId, slsc_JobCharacteristic.slsc_JobCharacteristic_MotionMicroSteps, out value));
                 steps = value;
                 return result;
             }
@@ -441,20 +440,20 @@ namespace Motion.SmcBackend
                 var handle = _handle;
                 double position = 0;
                 var result = SmcResult.Of(string.Empty);
-                result = Keep(result, Call("slsc_cfg_get_mark_speed", () => SCANmotionControl.slsc_cfg_get_mark_speed(handle, ref position))); v.MarkSpeed = position;
-                result = Keep(result, Call("slsc_cfg_get_jump_speed", () => SCANmotionControl.slsc_cfg_get_jump_speed(handle, ref position))); v.JumpSpeed = position;
-                result = Keep(result, Call("slsc_cfg_get_min_mark_speed", () => SCANmotionControl.slsc_cfg_get_min_mark_speed(handle, ref position))); v.MinMarkSpeed = position;
-                result = Keep(result, Call("slsc_cfg_get_corner_tolerance", () => SCANmotionControl.slsc_cfg_get_corner_tolerance(handle, ref position))); v.CornerTolerance = position;
-                result = Keep(result, Call("slsc_cfg_get_line_tolerance", () => SCANmotionControl.slsc_cfg_get_line_tolerance(handle, ref position))); v.LineTolerance = position;
-                slsc_BlendModes blend = slsc_BlendModes.slsc_BlendModes_Parabola;
-                result = Keep(result, Call("slsc_cfg_get_blend_mode", () => SCANmotionControl.slsc_cfg_get_blend_mode(handle, ref blend))); v.Blend = blend;
-                slsc_TrajectoryOrder order = slsc_TrajectoryOrder.slsc_TrajectoryOrder_FIFO;
-                result = Keep(result, Call("slsc_cfg_get_trajectory_order", () => SCANmotionControl.slsc_cfg_get_trajectory_order(handle, ref order))); v.Order = order == slsc_TrajectoryOrder.slsc_TrajectoryOrder_LIFO ? SmcOrder.LIFO : SmcOrder.FIFO;
+                result = Keep(result, Call("slsc_cfg_get_mark_speed", () => SCANmotionControl.slsc_cfg_get_mark_speed(handle, out position))); v.MarkSpeed = position;
+                result = Keep(result, Call("slsc_cfg_get_jump_speed", () => SCANmotionControl.slsc_cfg_get_jump_speed(handle, out position))); v.JumpSpeed = position;
+                result = Keep(result, Call("slsc_cfg_get_min_mark_speed", () => SCANmotionControl.slsc_cfg_get_min_mark_speed(handle, out position))); v.MinMarkSpeed = position;
+                result = Keep(result, Call("slsc_cfg_get_corner_tolerance", () => SCANmotionControl.slsc_cfg_get_corner_tolerance(handle, out position))); v.CornerTolerance = position;
+                result = Keep(result, Call("slsc_cfg_get_line_tolerance", () => SCANmotionControl.slsc_cfg_get_line_tolerance(handle, out position))); v.LineTolerance = position;
+                slsc_BlendModes blend = slsc_BlendModes.slsc_BlendModes_Deactivated;
+                result = Keep(result, Call("slsc_cfg_get_blend_mode", () => SCANmotionControl.slsc_cfg_get_blend_mode(handle, out blend))); v.Blend = (SmcBlend)blend;
+                slsc_TrajectoryOrder order = slsc_TrajectoryOrder.slsc_Order2;
+                result = Keep(result, Call("slsc_cfg_get_trajectory_order", () => SCANmotionControl.slsc_cfg_get_trajectory_order(handle, out order))); v.Order = order == slsc_TrajectoryOrder.slsc_Order3 ? SmcOrder.Order3 : SmcOrder.Order2;
                 double acc = 0, jerk = 0;
-                result = Keep(result, Call("slsc_cfg_get_calculation_dynamics_mark", () => SCANmotionControl.slsc_cfg_get_calculation_dynamics_mark(handle, slsc_PlanningDoF.slsc_PlanningDoF_X, ref acc, ref jerk))); v.MarkAccX = acc; v.MarkJerkX = jerk;
-                result = Keep(result, Call("slsc_cfg_get_calculation_dynamics_mark", () => SCANmotionControl.slsc_cfg_get_calculation_dynamics_mark(handle, slsc_PlanningDoF.slsc_PlanningDoF_Y, ref acc, ref jerk))); v.MarkAccY = acc; v.MarkJerkY = jerk;
-                result = Keep(result, Call("slsc_cfg_get_calculation_dynamics_jump", () => SCANmotionControl.slsc_cfg_get_calculation_dynamics_jump(handle, slsc_PlanningDoF.slsc_PlanningDoF_X, ref acc, ref jerk))); v.JumpAccX = acc; v.JumpJerkX = jerk;
-                result = Keep(result, Call("slsc_cfg_get_calculation_dynamics_jump", () => SCANmotionControl.slsc_cfg_get_calculation_dynamics_jump(handle, slsc_PlanningDoF.slsc_PlanningDoF_Y, ref acc, ref jerk))); v.JumpAccY = acc; v.JumpJerkY = jerk;
+                result = Keep(result, Call("slsc_cfg_get_calculation_dynamics_mark", () => SCANmotionControl.slsc_cfg_get_calculation_dynamics_mark(handle, slsc_PlanningDoF.slsc_CartesianX, out acc, out jerk))); v.MarkAccX = acc; v.MarkJerkX = jerk;
+                result = Keep(result, Call("slsc_cfg_get_calculation_dynamics_mark", () => SCANmotionControl.slsc_cfg_get_calculation_dynamics_mark(handle, slsc_PlanningDoF.slsc_CartesianY, out acc, out jerk))); v.MarkAccY = acc; v.MarkJerkY = jerk;
+                result = Keep(result, Call("slsc_cfg_get_calculation_dynamics_jump", () => SCANmotionControl.slsc_cfg_get_calculation_dynamics_jump(handle, slsc_PlanningDoF.slsc_CartesianX, out acc, out jerk))); v.JumpAccX = acc; v.JumpJerkX = jerk;
+                result = Keep(result, Call("slsc_cfg_get_calculation_dynamics_jump", () => SCANmotionControl.slsc_cfg_get_calculation_dynamics_jump(handle, slsc_PlanningDoF.slsc_CartesianY, out acc, out jerk))); v.JumpAccY = acc; v.JumpJerkY = jerk;
                 return result;
             }
         }
@@ -480,12 +479,12 @@ namespace Motion.SmcBackend
                 if (result.Success && !Same(values.MinMarkSpeed, before.MinMarkSpeed)) result = Call("slsc_cfg_set_min_mark_speed", () => SCANmotionControl.slsc_cfg_set_min_mark_speed(handle, values.MinMarkSpeed));
                 if (result.Success && !Same(values.CornerTolerance, before.CornerTolerance)) result = Call("slsc_cfg_set_corner_tolerance", () => SCANmotionControl.slsc_cfg_set_corner_tolerance(handle, values.CornerTolerance));
                 if (result.Success && !Same(values.LineTolerance, before.LineTolerance)) result = Call("slsc_cfg_set_line_tolerance", () => SCANmotionControl.slsc_cfg_set_line_tolerance(handle, values.LineTolerance));
-                if (result.Success && values.Blend != before.Blend) result = Call("slsc_cfg_set_blend_mode", () => SCANmotionControl.slsc_cfg_set_blend_mode(handle, values.Blend));
-                if (result.Success && values.Order != before.Order) result = Call("slsc_cfg_set_trajectory_order", () => SCANmotionControl.slsc_cfg_set_trajectory_order(handle, values.Order == SmcOrder.LIFO ? slsc_TrajectoryOrder.slsc_TrajectoryOrder_LIFO : slsc_TrajectoryOrder.slsc_TrajectoryOrder_FIFO));
-                if (result.Success && (!Same(values.MarkAccX, before.MarkAccX) || !Same(values.MarkJerkX, before.MarkJerkX))) result = Call("slsc_cfg_set_calculation_dynamics_mark", () => SCANmotionControl.slsc_cfg_set_calculation_dynamics_mark(handle, slsc_PlanningDoF.slsc_PlanningDoF_X, values.MarkAccX, values.MarkJerkX));
-                if (result.Success && (!Same(values.MarkAccY, before.MarkAccY) || !Same(values.MarkJerkY, before.MarkJerkY))) result = Call("slsc_cfg_set_calculation_dynamics_mark", () => SCANmotionControl.slsc_cfg_set_calculation_dynamics_mark(handle, slsc_PlanningDoF.slsc_PlanningDoF_Y, values.MarkAccY, values.MarkJerkY));
-                if (result.Success && (!Same(values.JumpAccX, before.JumpAccX) || !Same(values.JumpJerkX, before.JumpJerkX))) result = Call("slsc_cfg_set_calculation_dynamics_jump", () => SCANmotionControl.slsc_cfg_set_calculation_dynamics_jump(handle, slsc_PlanningDoF.slsc_PlanningDoF_X, values.JumpAccX, values.JumpJerkX));
-                if (result.Success && (!Same(values.JumpAccY, before.JumpAccY) || !Same(values.JumpJerkY, before.JumpJerkY))) result = Call("slsc_cfg_set_calculation_dynamics_jump", () => SCANmotionControl.slsc_cfg_set_calculation_dynamics_jump(handle, slsc_PlanningDoF.slsc_PlanningDoF_Y, values.JumpAccY, values.JumpJerkY));
+                if (result.Success && values.Blend != before.Blend) result = Call("slsc_cfg_set_blend_mode", () => SCANmotionControl.slsc_cfg_set_blend_mode(handle, (slsc_BlendModes)values.Blend));
+                if (result.Success && values.Order != before.Order) result = Call("slsc_cfg_set_trajectory_order", () => SCANmotionControl.slsc_cfg_set_trajectory_order(handle, values.Order == SmcOrder.Order3 ? slsc_TrajectoryOrder.slsc_Order3 : slsc_TrajectoryOrder.slsc_Order2));
+                if (result.Success && (!Same(values.MarkAccX, before.MarkAccX) || !Same(values.MarkJerkX, before.MarkJerkX))) result = Call("slsc_cfg_set_calculation_dynamics_mark", () => SCANmotionControl.slsc_cfg_set_calculation_dynamics_mark(handle, slsc_PlanningDoF.slsc_CartesianX, values.MarkAccX, values.MarkJerkX));
+                if (result.Success && (!Same(values.MarkAccY, before.MarkAccY) || !Same(values.MarkJerkY, before.MarkJerkY))) result = Call("slsc_cfg_set_calculation_dynamics_mark", () => SCANmotionControl.slsc_cfg_set_calculation_dynamics_mark(handle, slsc_PlanningDoF.slsc_CartesianY, values.MarkAccY, values.MarkJerkY));
+                if (result.Success && (!Same(values.JumpAccX, before.JumpAccX) || !Same(values.JumpJerkX, before.JumpJerkX))) result = Call("slsc_cfg_set_calculation_dynamics_jump", () => SCANmotionControl.slsc_cfg_set_calculation_dynamics_jump(handle, slsc_PlanningDoF.slsc_CartesianX, values.JumpAccX, values.JumpJerkX));
+                if (result.Success && (!Same(values.JumpAccY, before.JumpAccY) || !Same(values.JumpJerkY, before.JumpJerkY))) result = Call("slsc_cfg_set_calculation_dynamics_jump", () => SCANmotionControl.slsc_cfg_set_calculation_dynamics_jump(handle, slsc_PlanningDoF.slsc_CartesianY, values.JumpAccY, values.JumpJerkY));
                 return result;
             }
         }
@@ -501,7 +500,7 @@ namespace Motion.SmcBackend
                 foreach (var axis in axes)
                 {
                     double velocity = 0, acceleration = 0, jerk = 0;
-                    var value = Call("slsc_cfg_get_axis_dynamic_limits", () => SCANmotionControl.slsc_cfg_get_axis_dynamic_limits(handle, axis, ref velocity, ref acceleration, ref jerk));
+                    var value = Call("slsc_cfg_get_axis_dynamic_limits", () => SCANmotionControl.slsc_cfg_get_axis_dynamic_limits(handle, axis, out velocity, out acceleration, out jerk));
                     list.Add(new SmcAxisLimitValues(axis, velocity, acceleration, jerk, value.Success ? null : value.ToString()));
                 }
             }
@@ -516,9 +515,9 @@ namespace Motion.SmcBackend
             {
                 var handle = _handle;
                 double seconds = 0;
-                var result = Call("slsc_cfg_get_laser_pre_trigger_time", () => SCANmotionControl.slsc_cfg_get_laser_pre_trigger_time(handle, ref seconds)); v.PreTrigger = seconds;
-                result = Keep(result, Call("slsc_cfg_get_laser_min_off_time", () => SCANmotionControl.slsc_cfg_get_laser_min_off_time(handle, ref seconds))); v.MinOff = seconds;
-                result = Keep(result, Call("slsc_cfg_get_laser_switch_offset_time", () => SCANmotionControl.slsc_cfg_get_laser_switch_offset_time(handle, ref seconds))); v.SwitchOffset = seconds;
+                var result = Call("slsc_cfg_get_laser_pre_trigger_time", () => SCANmotionControl.slsc_cfg_get_laser_pre_trigger_time(handle, out seconds)); v.PreTrigger = seconds;
+                result = Keep(result, Call("slsc_cfg_get_laser_min_off_time", () => SCANmotionControl.slsc_cfg_get_laser_min_off_time(handle, out seconds))); v.MinOff = seconds;
+                result = Keep(result, Call("slsc_cfg_get_laser_switch_offset_time", () => SCANmotionControl.slsc_cfg_get_laser_switch_offset_time(handle, out seconds))); v.SwitchOffset = seconds;
                 return result;
             }
         }
@@ -563,19 +562,19 @@ namespace Motion.SmcBackend
                 double? analogOne = null;
                 double? analogTwo = null;
 
-                var call = Call("slsc_ctrl_read_signal", () => SCANmotionControl.slsc_ctrl_read_signal(handle, slsc_MeasurementSignal.slsc_MeasurementSignal_SetExtDigitalOut1, ref value));
+                var call = Call("slsc_ctrl_read_signal", () => SCANmotionControl.slsc_ctrl_read_signal(handle, slsc_MeasurementSignal.slsc_MeasurementSignal_DigitalOutput_Ext1, out value));
                 if (call.Success) ext1 = ToWord(value);
                 result = Keep(result, call);
 
-                call = Call("slsc_ctrl_read_signal", () => SCANmotionControl.slsc_ctrl_read_signal(handle, slsc_MeasurementSignal.slsc_MeasurementSignal_SetExtDigitalOut2, ref value));
+                call = Call("slsc_ctrl_read_signal", () => SCANmotionControl.slsc_ctrl_read_signal(handle, slsc_MeasurementSignal.slsc_MeasurementSignal_DigitalOutput_Ext2, out value));
                 if (call.Success) ext2 = ToWord(value);
                 result = Keep(result, call);
 
-                call = Call("slsc_ctrl_read_signal", () => SCANmotionControl.slsc_ctrl_read_signal(handle, slsc_MeasurementSignal.slsc_MeasurementSignal_SetAnalogOut1, ref value));
+                call = Call("slsc_ctrl_read_signal", () => SCANmotionControl.slsc_ctrl_read_signal(handle, slsc_MeasurementSignal.slsc_MeasurementSignal_AnalogOutput_1, out value));
                 if (call.Success) analogOne = value;
                 result = Keep(result, call);
 
-                call = Call("slsc_ctrl_read_signal", () => SCANmotionControl.slsc_ctrl_read_signal(handle, slsc_MeasurementSignal.slsc_MeasurementSignal_SetAnalogOut2, ref value));
+                call = Call("slsc_ctrl_read_signal", () => SCANmotionControl.slsc_ctrl_read_signal(handle, slsc_MeasurementSignal.slsc_MeasurementSignal_AnalogOutput_2, out value));
                 if (call.Success) analogTwo = value;
                 result = Keep(result, call);
 
@@ -596,19 +595,19 @@ namespace Motion.SmcBackend
                 double? analogOne = null;
                 double? analogTwo = null;
 
-                var call = Call("slsc_ctrl_read_signal", () => SCANmotionControl.slsc_ctrl_read_signal(handle, slsc_MeasurementSignal.slsc_MeasurementSignal_ExtDigitalOut1, ref value));
+                var call = Call("slsc_ctrl_read_signal", () => SCANmotionControl.slsc_ctrl_read_signal(handle, slsc_MeasurementSignal.slsc_MeasurementSignal_DigitalInput_Ext1, out value));
                 if (call.Success) ext1 = ToWord(value);
                 result = Keep(result, call);
 
-                call = Call("slsc_ctrl_read_signal", () => SCANmotionControl.slsc_ctrl_read_signal(handle, slsc_MeasurementSignal.slsc_MeasurementSignal_ExtDigitalOut2, ref value));
+                call = Call("slsc_ctrl_read_signal", () => SCANmotionControl.slsc_ctrl_read_signal(handle, slsc_MeasurementSignal.slsc_MeasurementSignal_DigitalInput_Laser, out value));
                 if (call.Success) ext2 = ToWord(value);
                 result = Keep(result, call);
 
-                call = Call("slsc_ctrl_read_signal", () => SCANmotionControl.slsc_ctrl_read_signal(handle, slsc_MeasurementSignal.slsc_MeasurementSignal_AnalogOut1, ref value));
+                call = Call("slsc_ctrl_read_signal", () => SCANmotionControl.slsc_ctrl_read_signal(handle, slsc_MeasurementSignal.slsc_MeasurementSignal_AnalogInput_0, out value));
                 if (call.Success) analogOne = value;
                 result = Keep(result, call);
 
-                call = Call("slsc_ctrl_read_signal", () => SCANmotionControl.slsc_ctrl_read_signal(handle, slsc_MeasurementSignal.slsc_MeasurementSignal_AnalogOut2, ref value));
+                call = Call("slsc_ctrl_read_signal", () => SCANmotionControl.slsc_ctrl_read_signal(handle, slsc_MeasurementSignal.slsc_MeasurementSignal_AnalogInput_1, out value));
                 if (call.Success) analogTwo = value;
                 result = Keep(result, call);
 
@@ -628,7 +627,7 @@ namespace Motion.SmcBackend
                 if (port == SmcOutputPort.Ext1)
                     return Call("slsc_ctrl_write_digital_mask_x", () => SCANmotionControl.slsc_ctrl_write_digital_mask_x(handle, slsc_DigitalOutput.slsc_DigitalOutput_Ext1, value, mask));
 
-                var channel = port == SmcOutputPort.Ext2 ? slsc_DigitalOutput.slsc_DigitalOutput_Ext2 : slsc_DigitalOutput.slsc_DigitalOutput_Ext3;
+                var channel = port == SmcOutputPort.Ext2 ? slsc_DigitalOutput.slsc_DigitalOutput_Ext2 : slsc_DigitalOutput.slsc_DigitalOutput_LaserPin;
                 var word = (ushort)((current & ~mask) | (value & mask));
                 return Call("slsc_ctrl_write_digital_x", () => SCANmotionControl.slsc_ctrl_write_digital_x(handle, channel, word));
             }
@@ -641,7 +640,7 @@ namespace Motion.SmcBackend
             {
                 var handle = _handle;
                 double d = 0;
-                var result = Call("slsc_ctrl_read_signal", () => SCANmotionControl.slsc_ctrl_read_signal(handle, slsc_MeasurementSignal.slsc_MeasurementSignal_SetExtDigitalOut2, ref d));
+                var result = Call("slsc_ctrl_read_signal", () => SCANmotionControl.slsc_ctrl_read_signal(handle, slsc_MeasurementSignal.slsc_MeasurementSignal_DigitalOutput_Ext2, out d));
                 value = result.Success ? ToWord(d) : (ushort)0;
                 return result;
             }
@@ -658,25 +657,7 @@ namespace Motion.SmcBackend
             }
         }
 
-        static readonly slsc_JobCharacteristic[] CharacteristicKeys = new[]
-        {
-            slsc_JobCharacteristic.slsc_JobCharacteristic_ProgramTime,
-            slsc_JobCharacteristic.slsc_JobCharacteristic_ProgramTimeNow,
-            slsc_JobCharacteristic.slsc_JobCharacteristic_GainFactors,
-            slsc_JobCharacteristic.slsc_JobCharacteristic_Offset,
-            slsc_JobCharacteristic.slsc_JobCharacteristic_LaserOnTime,
-            slsc_JobCharacteristic.slsc_JobCharacteristic_LaserOnTimeNow,
-            slsc_JobCharacteristic.slsc_JobCharacteristic_LaserOffTime,
-            slsc_JobCharacteristic.slsc_JobCharacteristic_LaserOffTimeNow,
-            slsc_JobCharacteristic.slsc_JobCharacteristic_LaserAccTime,
-            slsc_JobCharacteristic.slsc_JobCharacteristic_LaserAccTimeNow,
-            slsc_JobCharacteristic.slsc_JobCharacteristic_LaserDecTime,
-            slsc_JobCharacteristic.slsc_JobCharacteristic_LaserDecTimeNow,
-            slsc_JobCharacteristic.slsc_JobCharacteristic_AcceptedJumps,
-            slsc_JobCharacteristic.slsc_JobCharacteristic_JumpDelayActive,
-            slsc_JobCharacteristic.slsc_JobCharacteristic_RayTime,
-            slsc_JobCharacteristic.slsc_JobCharacteristic_RtcUpdateTimes,
-        };
+        static readonly slsc_JobCharacteristic[] CharacteristicKeys = (slsc_JobCharacteristic[])Enum.GetValues(typeof(slsc_JobCharacteristic));
 
         // One read per known key; a key that faults keeps its name and reports its code
         // instead of a value, so the list has a fixed shape.
@@ -689,7 +670,7 @@ namespace Motion.SmcBackend
                 foreach (var key in CharacteristicKeys)
                 {
                     double value = 0;
-                    var result = Call("slsc_ctrl_get_job_characteristic", () => SCANmotionControl.slsc_ctrl_get_job_characteristic(handle, jobId, key, ref value));
+                    var result = Call("slsc_ctrl_get_job_characteristic", () => SCANmotionControl.slsc_ctrl_get_job_characteristic(handle, jobId, key, out value));
                     list.Add(new SmcCharacteristic(Strip(key.ToString(), "slsc_JobCharacteristic_"), result.Success ? (double?)value : null, result.Success ? null : result.CodeName));
                 }
             }
@@ -702,7 +683,7 @@ namespace Motion.SmcBackend
             {
                 var handle = _handle;
                 string name = null;
-                var result = Call("slsc_ctrl_get_simulation_filename", () => SCANmotionControl.slsc_ctrl_get_simulation_filename(handle, jobId, ref name));
+                var result = Call("slsc_ctrl_get_simulation_filename", () => SCANmotionControl.slsc_ctrl_get_simulation_filename(handle, jobId, out name));
                 fileName = name ?? string.Empty;
                 return result;
             }
@@ -717,13 +698,13 @@ namespace Motion.SmcBackend
             {
                 var handle = _handle;
                 uint count = 0;
-                var result = Call("slsc_ctrl_get_error_count", () => SCANmotionControl.slsc_ctrl_get_error_count(handle, ref count));
+                var result = Call("slsc_ctrl_get_error_count", () => SCANmotionControl.slsc_ctrl_get_error_count(handle, out count));
                 if (!result.Success) return result;
                 for (uint i = 0; i < count; i++)
                 {
                     ulong code = 0;
                     string message = null;
-                    result = Call("slsc_ctrl_get_error", () => SCANmotionControl.slsc_ctrl_get_error(handle, i, ref code, ref message));
+                    result = Call("slsc_ctrl_get_error", () => SCANmotionControl.slsc_ctrl_get_error(handle, i, out code, out message));
                     if (!result.Success) return result;
                     list.Add(new SmcEvent("Error", code, message));
                 }
@@ -782,16 +763,16 @@ namespace Motion.SmcBackend
             {
                 var handle = _handle;
                 uint total = 0;
-                var result = Call("slsc_ctrl_get_event_count", () => SCANmotionControl.slsc_ctrl_get_event_count(handle, ref total));
+                var result = Call("slsc_ctrl_get_event_count", () => SCANmotionControl.slsc_ctrl_get_event_count(handle, out total));
                 if (!result.Success) return result;
                 // A count below the cursor means the store was cleared, and the fetch starts over.
                 if (total < _eventCursor) _eventCursor = 0;
                 for (uint i = (uint)_eventCursor; i < total; i++)
                 {
-                    slsc_EventLevel level = slsc_EventLevel.slsc_EventLevel_Success;
+                    slsc_EventLevel level = slsc_EventLevel.slsc_EventLevel_Info;
                     ulong code = 0;
                     string message = null;
-                    result = Call("slsc_ctrl_get_event", () => SCANmotionControl.slsc_ctrl_get_event(handle, i, ref level, ref code, ref message));
+                    result = Call("slsc_ctrl_get_event", () => SCANmotionControl.slsc_ctrl_get_event(handle, i, out level, out code, out message));
                     if (!result.Success) return result;
                     list.Add(new SmcEvent(LevelName(level), code, message));
                     if (ApiTrace.Enabled) ApiTrace.Note("slsc event " + LevelName(level) + " 0x" + code.ToString("X") + " " + message);
@@ -812,24 +793,24 @@ namespace Motion.SmcBackend
             {
                 var handle = _handle;
 
-                slsc_SimulationSetting sim = slsc_SimulationSetting.slsc_SimulationSetting_Unknown;
-                if (Call("slsc_cfg_get_simulation_setting", () => SCANmotionControl.slsc_cfg_get_simulation_setting(handle, ref sim)).Success)
+                slsc_SimulationSetting sim = slsc_SimulationSetting.slsc_SimulationSetting_Simulation;
+                if (Call("slsc_cfg_get_simulation_setting", () => SCANmotionControl.slsc_cfg_get_simulation_setting(handle, out sim)).Success)
                     id.Simulation = Strip(sim.ToString(), "slsc_SimulationSetting_");
 
                 string names = null;
-                if (Call("slsc_cfg_get_current_kinematic", () => SCANmotionControl.slsc_cfg_get_current_kinematic(handle, ref names)).Success)
+                if (Call("slsc_cfg_get_current_kinematic", () => SCANmotionControl.slsc_cfg_get_current_kinematic(handle, out names)).Success)
                     id.Kinematic = names ?? string.Empty;
 
                 names = null;
-                if (Call("slsc_cfg_get_current_axis_names", () => SCANmotionControl.slsc_cfg_get_current_axis_names(handle, ref names)).Success)
+                if (Call("slsc_cfg_get_current_axis_names", () => SCANmotionControl.slsc_cfg_get_current_axis_names(handle, out names)).Success)
                     id.Axes = SplitNames(names);
 
-                slsc_AxisType types = slsc_AxisType.slsc_AxisType_None;
-                if (Call("slsc_cfg_get_current_controlled_axes_types", () => SCANmotionControl.slsc_cfg_get_current_controlled_axes_types(handle, ref types)).Success)
+                slsc_AxisType types = slsc_AxisType.slsc_AxisType_Galvo;
+                if (Call("slsc_cfg_get_current_controlled_axes_types", () => SCANmotionControl.slsc_cfg_get_current_controlled_axes_types(handle, out types)).Success)
                     id.AxisTypes = Strip(types.ToString(), "slsc_AxisType_");
 
                 names = null;
-                if (Call("slsc_cfg_get_kinematic_names", () => SCANmotionControl.slsc_cfg_get_kinematic_names(handle, ref names)).Success)
+                if (Call("slsc_cfg_get_kinematic_names", () => SCANmotionControl.slsc_cfg_get_kinematic_names(handle, out names)).Success)
                     id.Kinematics = SplitNames(names);
             }
             return id;
@@ -850,7 +831,7 @@ namespace Motion.SmcBackend
             size = _stepSizes[(int)step];
             if (size > 0) return SmcResult.Of(string.Empty);
             uint asked = 0;
-            var result = Call("slsc_cfg_get_positions_size", () => SCANmotionControl.slsc_cfg_get_positions_size(handle, (slsc_TransformationStep)step, ref asked));
+            var result = Call("slsc_cfg_get_positions_size", () => SCANmotionControl.slsc_cfg_get_positions_size(handle, (slsc_TransformationStep)step, out asked));
             size = asked;
             if (result.Success) _stepSizes[(int)step] = asked;
             return result;
@@ -864,7 +845,7 @@ namespace Motion.SmcBackend
             var result = StepSizeLocked(handle, step, out size);
             if (!result.Success || size == 0) return result;
             var buffer = new double[size];
-            var type = actual ? slsc_PositionType.slsc_PositionType_ActualPositions : slsc_PositionType.slsc_PositionType_SetPositions;
+            var type = actual ? slsc_PositionType.slsc_PositionType_Actual : slsc_PositionType.slsc_PositionType_Set;
             result = Call("slsc_ctrl_get_positions", () => SCANmotionControl.slsc_ctrl_get_positions(handle, type, (slsc_TransformationStep)step, buffer));
             if (result.Success) values = buffer;
             return result;

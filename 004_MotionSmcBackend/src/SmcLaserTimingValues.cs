@@ -1,5 +1,3 @@
-using SCANmotionControl.NET;
-
 namespace Motion.SmcBackend
 {
     /// <summary>

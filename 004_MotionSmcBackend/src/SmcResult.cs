@@ -31,7 +31,7 @@ namespace Motion.SmcBackend
         /// </summary>
         public string CodeName => this.Fault ?? SmcCodes.Describe(this.Code);
 
-        public static SmcResult Of(string api, uint code) => new SmcResult(api, code, null);
+        public static SmcResult Of(string api, uint code = 0u) => new SmcResult(api, code, null);
 
         /// <summary>
         /// An empty or null fault becomes "Fault", so Fault is never null here and Success stays
