@@ -418,6 +418,7 @@ EXPORT unsigned CSharp_slsc_cfg_initialize_from_file(unsigned *handle, const cha
     snprintf(in->output_dir, sizeof in->output_dir, "%.*s/%s", folder, slash ? path : ".", text);
   }
   free(xml);
+  for (size_t n = strlen(in->output_dir); n > 1 && in->output_dir[n - 1] == '/'; n--) in->output_dir[n - 1] = 0;
   in->mark_speed = 1000;
   in->jump_speed = 5000;
   in->min_mark_speed = 10;
