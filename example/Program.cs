@@ -76,8 +76,9 @@ namespace Example
                 var outcome = SmcSimulation.Execute(request, Stopwatch.StartNew(), CancellationToken.None);
                 Console.WriteLine($"simulation: job {outcome.JobId} on {outcome.Kinematic}, file {outcome.SimulationName}");
                 foreach (var c in outcome.Characteristics.Where(c => c.Value.HasValue)) Console.WriteLine($"  {c.Name} = {c.Value:0.######}");
-                Console.WriteLine($"  {outcome.Events.Count} events, {outcome.Errors.Count} errors");
                 foreach (var e in outcome.Events.Where(e => e.Level != "Error")) Console.WriteLine($"  event {e.Level}: {e.Message}");
+                foreach (var g in outcome.Errors.GroupBy(e => e.Code))
+                    Console.WriteLine($"  {g.Count()} error(s) {SmcCodes.Describe((uint)g.Key)}, the first: {g.First().Message}");
                 if (outcome.Cancelled || outcome.Fault != null)
                 {
                     var f = outcome.Fault;
