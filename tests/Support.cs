@@ -24,11 +24,11 @@ namespace Tests
         public string File(string name) => System.IO.Path.Combine(Path, name);
 
         /// <summary>The plainest configuration the device stand-in and SmcSimulationXml accept.</summary>
-        public string Config(string mode, string extra = "")
+        public string Config(string mode)
         {
             var path = File("Config_" + mode + ".xml");
             System.IO.File.WriteAllText(path,
-                "<?xml version=\"1.0\" encoding=\"utf-8\"?>\n<Configuration xmlns=\"SCANmotionControl\">\n  <GeneralConfig>\n" + extra +
+                "<?xml version=\"1.0\" encoding=\"utf-8\"?>\n<Configuration xmlns=\"SCANmotionControl\">\n  <GeneralConfig>\n" +
                 "    <SimulationConfig>\n      <SimulationMode>" + mode + "</SimulationMode>\n      <SimOutputFileDirectory>out</SimOutputFileDirectory>\n    </SimulationConfig>\n  </GeneralConfig>\n</Configuration>\n");
             return path;
         }
