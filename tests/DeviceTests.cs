@@ -74,6 +74,7 @@ namespace Tests
             Assert.True(instance.JobArc(15, 10, 20, 5).Success);
             Assert.True(instance.JobSetRotAndOffset(Math.PI / 2, 1, 1).Success);
             Assert.True(instance.JobLine(2, 0).Success);
+            Assert.True(instance.JobWriteAnalog(2, 0.5).Success);
             Assert.True(instance.JobEnd().Success);
             Assert.True(instance.ReadExecState(out var exec).Success);
             Assert.Equal(SmcExec.ReadyForExecution, exec);
@@ -85,6 +86,8 @@ namespace Tests
             // The last line's target, rotated a quarter turn and offset.
             Assert.Equal(1, end[0], 9);
             Assert.Equal(3, end[1], 9);
+            Assert.True(instance.ReadOutputs(out var outputs).Success);
+            Assert.Equal(0.5, outputs.Analog2);
         }
 
         [Fact]

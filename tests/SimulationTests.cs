@@ -82,10 +82,11 @@ namespace Tests
 
             Assert.Equal(1u, outcome.JobId);
             Assert.Equal(sent.Count, File.ReadAllLines(module).Length);
-            Assert.True(Characteristic(outcome, "MotionMicroSteps") > 0);
-            // Never executed, so no simulation file was written for it.
-            Assert.Equal("slsc_ctrl_get_simulation_filename", outcome.Fault.Call.Api);
-            Assert.False(Directory.Exists(run) && Directory.GetFiles(run, "*.csv").Any());
+            // Never executed: simulated as it loaded, and its file collected.
+            Assert.Null(outcome.Fault);
+            Assert.StartsWith(Path.Combine(run, "Simulation_ID_1_TS_"), outcome.SimulationName);
+            var rows = SmcSimulationCsv.Scan(outcome.SimulationName, null, (positions, laserOn, command) => { }, null, CancellationToken.None);
+            Assert.Equal(Characteristic(outcome, "MotionMicroSteps"), rows);
         }
 
         [Fact]

@@ -3,8 +3,9 @@
  * their simulator), which can't be had here. It is not the vendor's code: it is written from the
  * project's callers (SmcInstance and the wrapper's P/Invoke declarations) and exports only the
  * CSharp_* entry points they reach. It keeps a plain 2-D galvo in memory: settings, outputs, jobs
- * and their motion at the set speeds, sampled every 10 us; in simulation mode an executed job is
- * written as a CSV, and module jobs are written to and played back from plain text files.
+ * and their motion at the set speeds, sampled every 10 us; in simulation mode an executed job, and
+ * a module job as it loads, is written as a CSV, and module jobs are written to and played back
+ * from plain text files.
  * Built with cc into libSCANmotionControl.so on non-Windows machines; on Windows the real DLL is used.
  */
 #include <math.h>
@@ -637,6 +638,8 @@ EXPORT unsigned CSharp_slsc_ctrl_get_event(unsigned h, unsigned index, int *leve
   LEAVE(0);
 }
 
+static unsigned simulate(instance *in, job *j, double x, double y);
+
 /* ---- jobs ---- */
 
 static unsigned begin(instance *in, unsigned *id, int module, const double *start, const char *path) {
@@ -670,15 +673,18 @@ EXPORT unsigned CSharp_slsc_job_end(unsigned h) {
   if (!j) LEAVE(refuse(in, JOB_STRUCTURE, "slsc_job_end: no job is being defined"));
   in->open_job = NULL;
   double position[2] = { in->position[0], in->position[1] };
-  run(in, j, j->start[0], j->start[1], NULL);
-  /* Working out the characteristics must not move the head. */
+  /* A module is simulated as it loads, from its start point; a job's characteristics are worked
+     out as it ends. Neither moves the head. */
+  unsigned code = 0;
+  if (j->module) code = simulate(in, j, j->start[0], j->start[1]);
+  else run(in, j, j->start[0], j->start[1], NULL);
   in->position[0] = position[0];
   in->position[1] = position[1];
   j->defined = 1;
   if (j->module) {
     if (!write_module(j)) LEAVE(refuse(in, UNPLAUSIBLE, "slsc_job_end: cannot write module %s", j->module_path));
     info(in, "module job %u written to %s", j->id, j->module_path);
-    LEAVE(0);
+    LEAVE(code);
   }
   set_exec(in, EXEC_READY, "job ended");
   LEAVE(0);
@@ -724,7 +730,8 @@ EXPORT unsigned CSharp_slsc_job_playback_module(unsigned h, const char *path) {
 
 /* ---- execution ---- */
 
-static unsigned execute(instance *in, job *j) {
+/* In simulation mode the motion is written as a CSV, whose name the job keeps. */
+static unsigned simulate(instance *in, job *j, double x, double y) {
   FILE *out = NULL;
   char path[8192];
   if (in->simulation == SIM_SIMULATION) {
@@ -739,7 +746,7 @@ static unsigned execute(instance *in, job *j) {
     fprintf(out, "# Monitoring Limit Acceleration: %g;%g\n", AXIS_ACCELERATION, AXIS_ACCELERATION);
     fprintf(out, "# Time;Displaced X Position;Displaced Y Position;LaserSignal;CommandCount\n");
   }
-  run(in, j, in->position[0], in->position[1], out);
+  run(in, j, x, y, out);
   if (out) {
     fclose(out);
     free(j->simulation_file);
@@ -755,7 +762,10 @@ EXPORT unsigned CSharp_slsc_ctrl_start_execution(unsigned h) {
   for (size_t i = 0; i < in->job_count; i++)
     if (in->jobs[i].defined && !in->jobs[i].module) last = &in->jobs[i];
   set_exec(in, EXEC_EXECUTING, "execution started");
-  unsigned code = execute(in, last);
+  unsigned code = simulate(in, last, in->position[0], in->position[1]);
+  /* The job's analog writes take effect as it runs. */
+  for (size_t i = 0; !code && i < last->count; i++)
+    if (last->commands[i].kind == C_ANALOG) in->analog[(int)last->commands[i].v[0]] = last->commands[i].v[1];
   set_exec(in, code ? EXEC_ERROR : EXEC_IDLE, code ? "execution failed" : "job executed");
   LEAVE(code);
 }
