@@ -3,11 +3,13 @@ using System.Collections.Generic;
 using System.Windows;
 using System.Windows.Input;
 using System.Windows.Media;
+using SciChart.Charting;
 using SciChart.Charting.ChartModifiers;
 using SciChart.Charting.Visuals.Axes;
 using SciChart.Core.Framework;
 using SciChart.Core.Utility.Mouse;
 using SciChart.Data.Model;
+using SciChart.Drawing.VisualXcceleratorRasterizer;
 
 namespace Chart.SciChartBackend
 {
@@ -112,6 +114,72 @@ namespace Chart.SciChartBackend
 
         // The effective anti-aliasing level.
         public ChartAntiAliasing AntiAliasing { get; }
+    }
+
+    // Creates the charts, each with the host's rendering pick applied.
+    public sealed class SciChartChartBackend
+    {
+        private readonly ChartRenderOptions _options;
+
+        public SciChartChartBackend(ChartRenderOptions options)
+        {
+            // A copy, so later changes to the host's options don't reach charts made here.
+            _options = options.Clone();
+
+            // The engine is one per process: its DirectX version and anti-aliasing are set once,
+            // before any GPU surface draws. Both anti-aliasing enums name the same levels.
+            if (_options.IsGpu)
+            {
+                VisualXcceleratorEngine.RestartEngine(new VxRenderSettings
+                {
+                    DirectXMode = ToDirectX(_options.Renderer),
+                    FullScreenAntiAliasingMode = (FullScreenAntiAliasingMode)Enum.Parse(
+                        typeof(FullScreenAntiAliasingMode), _options.AntiAliasing.ToString(), true),
+                });
+            }
+        }
+
+        // What the engine reports it runs on.
+        public ChartEngineState EngineState => new ChartEngineState(
+            VisualXcceleratorEngine.IsRunning,
+            VisualXcceleratorEngine.DirectXMode.ToString(),
+            (ChartAntiAliasing)Enum.Parse(typeof(ChartAntiAliasing),
+                VisualXcceleratorEngine.AntiAliasingMode.ToString(), true));
+
+        public SciChartTimeChart CreateTimeChart()
+        {
+            var chart = new SciChartTimeChart();
+            chart.ApplyRenderer(_options);
+            return chart;
+        }
+
+        public SciChartXyChart CreateXyChart()
+        {
+            var chart = new SciChartXyChart();
+            chart.ApplyRenderer(_options);
+            return chart;
+        }
+
+        public SciChartTimeScrollbar CreateTimeScrollbar()
+        {
+            // Its own surface is never shown, so it holds no GPU context.
+            var scrollbar = new SciChartTimeScrollbar();
+            scrollbar.DetachGpu();
+            return scrollbar;
+        }
+
+        private static DirectXMode ToDirectX(ChartRenderer renderer)
+        {
+            switch (renderer)
+            {
+                case ChartRenderer.GpuDirectX11:
+                    return DirectXMode.DirectX11;
+                case ChartRenderer.GpuDirectX9:
+                    return DirectXMode.DirectX9c;
+                default:
+                    return DirectXMode.AutoDetect;
+            }
+        }
     }
 
     // The chart colour palette.

@@ -42,12 +42,12 @@ namespace Chart.SciChartBackend
             _series  = series;
             _setSide = setSide;
 
-            // Both length and colour are normalised, so MagnitudeScale and the palette range
-            // decide what the user sees.
+            // Length in pixels proportional to magnitude, and colour by magnitude, so
+            // MagnitudeScale and the palette range decide what the user sees.
             _series.LengthMode =
-                SciChart.Charting.Visuals.RenderableSeries.VectorLengthMode.Normalized;
+                SciChart.Charting.Visuals.RenderableSeries.VectorLengthMode.MagnitudePixels;
             _series.ColorMode =
-                SciChart.Charting.Visuals.RenderableSeries.VectorColorMode.Normalized;
+                SciChart.Charting.Visuals.RenderableSeries.VectorColorMode.ByMagnitude;
             _series.CullingCellSizePx = 0; // no culling by default
             _series.StrokeThickness = 1;
             _series.AntiAliasing    = true;
@@ -184,7 +184,7 @@ namespace Chart.SciChartBackend
             // colours.
             if (_barMap != null)
             {
-                _barMap.ColorPalette = palette;
+                _barMap.ColorMap     = palette;
                 _barMap.Minimum      = palette.Minimum;
                 _barMap.Maximum      = palette.Maximum;
             }

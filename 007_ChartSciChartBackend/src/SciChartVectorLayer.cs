@@ -779,9 +779,9 @@ namespace Chart.SciChartBackend
             series.StrokeThickness = thickness;
             series.AntiAliasing = true;
             series.ResamplingMode = ResamplingMode.None;
-            // Drawing NaN as closed lines assumes Break writes NaN separators; DoesDataContainNaN
-            // in LineDistribution is set to match.
-            series.DrawNaNAs = LineDrawMode.ClosedLines;
+            // NaN as gaps: Break writes NaN separators so shapes in one series stay apart;
+            // DoesDataContainNaN in LineDistribution is set to match.
+            series.DrawNaNAs = LineDrawMode.Gaps;
             series.IsVisible = false;
             return series;
         }
