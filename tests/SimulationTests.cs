@@ -104,6 +104,13 @@ namespace Tests
             var cancelled = Execute(simulation, sent, cancel: new CancellationToken(true));
             Assert.True(cancelled.Cancelled);
             Assert.Null(cancelled.Fault);
+
+            // Timed out while the job is still being sent: the instance is closed only once the
+            // definition has ended, so its last call, the job's end, is among the events.
+            var request = new SmcSimulationRequest { SimulationXml = simulation, Commands = Enumerable.Repeat(new SmcJobCommand { Kind = SmcJobCommandKind.Jump }, 100000).ToList(), Deadline = TimeSpan.Zero };
+            var late = SmcSimulation.Execute(request, Stopwatch.StartNew(), CancellationToken.None);
+            Assert.Equal(SmcSimulationFaultKind.Timeout, late.Fault.Kind);
+            Assert.Contains(late.Events, e => e.Message.Contains("job ended") || e.Message.StartsWith("slsc_job_end"));
         }
     }
 }

@@ -773,7 +773,8 @@ namespace Motion.SmcBackend
                     ulong code = 0;
                     string message = null;
                     result = Call("slsc_ctrl_get_event", () => SCANmotionControl.slsc_ctrl_get_event(handle, i, out level, out code, out message));
-                    if (!result.Success) return result;
+                    // The events already handed back are not fetched again.
+                    if (!result.Success) { _eventCursor = (int)i; return result; }
                     list.Add(new SmcEvent(LevelName(level), code, message));
                     if (ApiTrace.Enabled) ApiTrace.Note("slsc event " + LevelName(level) + " 0x" + code.ToString("X") + " " + message);
                 }

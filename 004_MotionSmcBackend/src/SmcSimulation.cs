@@ -78,6 +78,7 @@ namespace Motion.SmcBackend
             // the simulation before closing it.
             var aborted = false;
             Definition definition = null;
+            Task defining = null;
 
             outcome.Kinematic = instance.Identity.Kinematic ?? string.Empty;
 
@@ -103,7 +104,7 @@ namespace Motion.SmcBackend
                 var defined = definition;
 
                 // The job is defined on its own thread while this one watches the state.
-                Task.Factory.StartNew(
+                defining = Task.Factory.StartNew(
                     () => Define(instance, commands, module, defined, cancel),
                     CancellationToken.None,
                     TaskCreationOptions.LongRunning,
@@ -185,8 +186,11 @@ namespace Motion.SmcBackend
                     instance.StopImmediately();
                 }
 
-                // The definition task may still own the pin: dispose it only once defining is over.
-                if (definition?.Pin != null && !definition.Defining)
+                // The definition task may still be calling the instance and own the pin: both are
+                // released only once it has ended. Define catches what it throws.
+                defining?.Wait();
+
+                if (definition?.Pin != null)
                 {
                     definition.Pin.Dispose();
                 }

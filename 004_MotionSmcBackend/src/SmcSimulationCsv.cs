@@ -185,7 +185,7 @@ namespace Motion.SmcBackend
 
                         for (var i = 0; i < names.Length; i++)
                         {
-                            if (names[i].StartsWith("Displaced", StringComparison.Ordinal))
+                            if (names[i].StartsWith("Displaced", StringComparison.Ordinal) && names[i].EndsWith("Position", StringComparison.Ordinal))
                             {
                                 found.Add(i);
                             }
