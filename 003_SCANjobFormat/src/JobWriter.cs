@@ -39,10 +39,9 @@ namespace SCANjob.Format
                     }
                 }
 
-                // File.Move on .NET Framework throws if the destination exists, so the old job is
-                // deleted first; a crash between these two lines leaves only the .tmp file.
-                if (File.Exists(filePath)) File.Delete(filePath);
-                File.Move(tempPath, filePath);
+                // The move replaces the old job in one step, so a move that fails leaves the old
+                // job in place.
+                File.Move(tempPath, filePath, true);
             }
             finally
             {
