@@ -30,6 +30,12 @@ namespace Tests
             Assert.Equal(("Hardware", "Galvo2D", "Galvo"), (id.Simulation, id.Kinematic, id.AxisTypes));
             Assert.Equal(new[] { "X", "Y" }, id.Axes);
             Assert.Equal(new[] { "Galvo2D" }, id.Kinematics);
+            // The caller's buffer receives the name too.
+            Assert.Equal(0u, SCANmotionControl.slsc_cfg_initialize_from_file(out var handle, dir.Config("Simulation")));
+            var name = new System.Text.StringBuilder(32);
+            Assert.Equal(0u, SCANmotionControl.slsc_cfg_get_current_kinematic(handle, name, (uint)name.Capacity));
+            Assert.Equal("Galvo2D", name.ToString());
+            SCANmotionControl.slsc_cfg_delete(handle);
 
             Assert.True(instance.ReadState(out var state).Success);
             Assert.Equal((SmcSignal.Green, SmcExec.Idle, SmcProc.Idle, SmcProc.Idle), (state.Signal, state.Exec, state.Planner, state.Loader));

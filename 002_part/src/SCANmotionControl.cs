@@ -248,10 +248,10 @@ public class SCANmotionControl {
   }
 
   /// <summary>
-  /// Caller-buffer overload that maps to the __SWIG_1 native entry. Size is passed as given and not
-  /// derived from KinematicName.
+  /// Caller-buffer overload that maps to the __SWIG_1 native entry, which writes the name into
+  /// KinematicName. Size is passed as given and not derived from KinematicName's capacity.
   /// </summary>
-  public static uint slsc_cfg_get_current_kinematic(uint Handle, string KinematicName, uint Size) {
+  public static uint slsc_cfg_get_current_kinematic(uint Handle, System.Text.StringBuilder KinematicName, uint Size) {
     uint ret = SCANmotionControlPINVOKE.slsc_cfg_get_current_kinematic__SWIG_1(Handle, KinematicName, Size);
     return ret;
   }

@@ -126,7 +126,7 @@ class SCANmotionControlPINVOKE {
   public static extern uint slsc_cfg_get_min_mark_speed(uint jarg1, out double jarg2);
 
   [DllImport("SCANmotionControl", EntryPoint="CSharp_slsc_cfg_get_current_kinematic__SWIG_1")]
-  public static extern uint slsc_cfg_get_current_kinematic__SWIG_1(uint jarg1, string jarg2, uint jarg3);
+  public static extern uint slsc_cfg_get_current_kinematic__SWIG_1(uint jarg1, System.Text.StringBuilder jarg2, uint jarg3);
 
   [DllImport("SCANmotionControl", EntryPoint="CSharp_slsc_cfg_get_positions_size")]
   public static extern uint slsc_cfg_get_positions_size(uint jarg1, int jarg2, out uint jarg3);

@@ -452,6 +452,7 @@ EXPORT unsigned CSharp_slsc_cfg_delete(unsigned h) {
 
 EXPORT unsigned CSharp_slsc_cfg_get_simulation_setting(unsigned h, int *value) { ENTER(h); *value = in->simulation; LEAVE(0); }
 EXPORT unsigned CSharp_slsc_cfg_get_current_kinematic__SWIG_0(unsigned h, char **name) { ENTER(h); *name = copy_text("Galvo2D"); LEAVE(0); }
+EXPORT unsigned CSharp_slsc_cfg_get_current_kinematic__SWIG_1(unsigned h, char *name, unsigned size) { ENTER(h); snprintf(name, size, "Galvo2D"); LEAVE(0); }
 EXPORT unsigned CSharp_slsc_cfg_get_kinematic_names(unsigned h, char **names) { ENTER(h); *names = copy_text("Galvo2D"); LEAVE(0); }
 EXPORT unsigned CSharp_slsc_cfg_get_current_axis_names(unsigned h, char **names) { ENTER(h); *names = copy_text("X,Y"); LEAVE(0); }
 EXPORT unsigned CSharp_slsc_cfg_get_current_controlled_axes_types(unsigned h, int *types) { ENTER(h); *types = 0; LEAVE(0); }
