@@ -28,6 +28,7 @@ namespace Diagnostics.CallTrace
         private static bool _pending;
         private static Timer _flushTimer;
         private static int _critical;
+        private static int _closes;
         private static volatile bool _enabled;
 
         /// <summary>
@@ -69,6 +70,11 @@ namespace Diagnostics.CallTrace
                     _maxBytes = Math.Max(1, maxSizeMb) * 1024L * 1024L;
                     // One stem per run groups the parts of a run together.
                     _stem = filePrefix + "_" + DateTime.Now.ToString("yyyyMMdd_HHmmss", CultureInfo.InvariantCulture);
+                    // A restart within the same second takes a stem of its own, so the last run's
+                    // file is not opened again and truncated.
+                    string stem = _stem;
+                    for (int run = 2; File.Exists(Path.Combine(directory, _stem + ".log")); run++)
+                        _stem = stem + "-" + run.ToString(CultureInfo.InvariantCulture);
                     _part = 1;
                     // Pruned before the new part is created, so the current run's file is never
                     // among those deleted.
@@ -111,10 +117,11 @@ namespace Diagnostics.CallTrace
         private sealed class CriticalScope : IDisposable
         {
             private bool _closed;
+            private readonly int _opened;
 
             internal CriticalScope()
             {
-                lock (Gate) _critical++;
+                lock (Gate) { _critical++; _opened = _closes; }
             }
 
             public void Dispose()
@@ -125,9 +132,9 @@ namespace Diagnostics.CallTrace
                 _closed = true;
                 lock (Gate)
                 {
-                    // Clamped at zero because CloseNoLock may have reset the count while this
-                    // scope was open.
-                    if (_critical > 0) _critical--;
+                    // A close while this scope was open reset the count, so only a scope opened
+                    // since the last close takes its own share off it.
+                    if (_opened == _closes) _critical--;
                     if (_writer != null && _pending)
                     {
                         try { _writer.Flush(); _pending = false; }
@@ -316,8 +323,9 @@ namespace Diagnostics.CallTrace
             }
             _pending = false;
             // Resetting the count means a scope opened before the close no longer forces flushes
-            // after a restart; Dispose guards against going below zero.
+            // after a restart; its Dispose then leaves the new count alone.
             _critical = 0;
+            _closes++;
         }
     }
 
