@@ -297,7 +297,7 @@ namespace Chart.SciChartBackend
         public double LineWidth { get; set; } = DefaultLineWidth;
 
         // The cursor readout's decimals.
-        public int CursorDecimals { get; set; } = 0;
+        public int CursorDecimals { get; set; } = DefaultDecimals;
 
         // The hover coordinate readout's decimals.
         public int HoverDecimals { get; set; } = DefaultDecimals;

@@ -98,7 +98,8 @@ namespace Chart.SciChartBackend
         /// <summary>
         /// A pick that lands on the same data point as the last one rebuilds nothing:
         /// every piece of the hover — the annotations, their labels, the colour
-        /// — is a function of the point, so an identical point needs no work.
+        /// — is a function of the point, so an identical point needs no work. A change
+        /// of decimals forgets the point, so the labels take the new format.
         /// </summary>
         protected virtual bool SkipOnSamePoint => false;
 
@@ -124,23 +125,23 @@ namespace Chart.SciChartBackend
         protected int FirstDecimals
         {
             get { return _firstDecimals; }
-            set { _firstDecimals = Bound(value); }
+            set { _firstDecimals = Bound(value); _shownX = double.NaN; }
         }
 
         /// <summary>Decimal places of the second coordinate (value / Y).</summary>
         protected int SecondDecimals
         {
             get { return _secondDecimals; }
-            set { _secondDecimals = Bound(value); }
+            set { _secondDecimals = Bound(value); _shownX = double.NaN; }
         }
 
         internal void Detach()
         {
             _chart.Surface.MouseMove -= OnMouseMove;
             _chart.Surface.MouseLeave -= OnMouseLeave;
-            // Dropping the pending frame handler keeps the static rendering event from holding
-            // this hover after detach.
-            CancelPendingPick();
+            // Hiding drops the pending frame handler, which keeps the static rendering event from
+            // holding this hover after detach, and takes the overlay down: nothing else would now.
+            Hide();
         }
 
         private void OnMouseMove(object sender, MouseEventArgs e)

@@ -116,6 +116,7 @@ namespace Chart.SciChartBackend
             }
 
             if (start < _min) start = _min;
+            if (start > _max) start = _max;
             if (end > _max)   end = _max;
             // An empty range is widened to one millionth of the bounds, at least 1e-9, e.g. bounds
             // 0..10 give a length of 1e-5.
