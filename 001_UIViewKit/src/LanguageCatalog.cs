@@ -38,8 +38,13 @@ namespace UI.ViewKit
                 "en", StringComparison.OrdinalIgnoreCase))
                 return true;
             // createIfNotExists is true and tryParents is false, so a parent culture's set does
-            // not count as this culture having resources.
-            try { return resources.GetResourceSet(culture, true, false) != null; }
+            // not count as this culture having resources. An earlier lookup that fell back leaves
+            // the neutral set cached under this culture, and that does not count either.
+            try
+            {
+                ResourceSet set = resources.GetResourceSet(culture, true, false);
+                return set != null && set != resources.GetResourceSet(CultureInfo.InvariantCulture, true, false);
+            }
             catch (Exception) { return false; }
         }
 
