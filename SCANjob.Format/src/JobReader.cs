@@ -8,12 +8,9 @@ using System.Xml.Linq;
 
 namespace SCANjob.Format
 {
-    /// <summary>Reads a .scanjob container. Bad input yields a <see cref="JobReadStatus"/> instead of an exception.</summary>
+    /// <summary>Reads a .sjob container. Bad input yields a <see cref="JobReadStatus"/> instead of an exception.</summary>
     public static class JobReader
     {
-        private const string MANIFEST_ENTRY = "manifest.xml";
-        private const string PATHS_ENTRY = "paths.xml";
-
         public static JobReadResult Read(string filePath)
         {
             if (string.IsNullOrWhiteSpace(filePath)) return JobReadResult.Failure(JobReadStatus.FileNotFound, "path is empty");
@@ -48,11 +45,11 @@ namespace SCANjob.Format
                 // disposes its own FileStream.
                 using (ZipArchive zip = new ZipArchive(stream, ZipArchiveMode.Read, true))
                 {
-                    ZipArchiveEntry manifestEntry = zip.GetEntry(MANIFEST_ENTRY);
-                    if (manifestEntry == null) return JobReadResult.Failure(JobReadStatus.InvalidFormat, MANIFEST_ENTRY + " is missing");
+                    ZipArchiveEntry manifestEntry = zip.GetEntry(JobSchema.ManifestEntry);
+                    if (manifestEntry == null) return JobReadResult.Failure(JobReadStatus.InvalidFormat, JobSchema.ManifestEntry + " is missing");
 
-                    ZipArchiveEntry pathsEntry = zip.GetEntry(PATHS_ENTRY);
-                    if (pathsEntry == null) return JobReadResult.Failure(JobReadStatus.InvalidFormat, PATHS_ENTRY + " is missing");
+                    ZipArchiveEntry pathsEntry = zip.GetEntry(JobSchema.PathsEntry);
+                    if (pathsEntry == null) return JobReadResult.Failure(JobReadStatus.InvalidFormat, JobSchema.PathsEntry + " is missing");
 
                     // Both entries are loaded before any validation, so a malformed paths.xml
                     // fails as InvalidFormat even if the manifest would have been rejected for
@@ -84,7 +81,7 @@ namespace SCANjob.Format
                 using (FileStream fs = new FileStream(filePath, FileMode.Open, FileAccess.Read, FileShare.Read))
                 using (ZipArchive zip = new ZipArchive(fs, ZipArchiveMode.Read))
                 {
-                    ZipArchiveEntry manifestEntry = zip.GetEntry(MANIFEST_ENTRY);
+                    ZipArchiveEntry manifestEntry = zip.GetEntry(JobSchema.ManifestEntry);
                     if (manifestEntry == null) return JobReadStatus.InvalidFormat;
 
                     XDocument manifest = LoadXml(manifestEntry);
@@ -104,7 +101,7 @@ namespace SCANjob.Format
                     string units = Attr(root, "Units", null);
                     // Units match case-insensitively, so "MM" passes; anything else, or a missing
                     // attribute, is InvalidUnits.
-                    if (units == null || !string.Equals(units, "mm", StringComparison.OrdinalIgnoreCase))
+                    if (units == null || !string.Equals(units, JobSchema.Units, StringComparison.OrdinalIgnoreCase))
                     {
                         return JobReadStatus.InvalidUnits;
                     }
@@ -178,7 +175,7 @@ namespace SCANjob.Format
             }
 
             string units = Attr(root, "Units", null);
-            if (units == null || !string.Equals(units, "mm", StringComparison.OrdinalIgnoreCase))
+            if (units == null || !string.Equals(units, JobSchema.Units, StringComparison.OrdinalIgnoreCase))
             {
                 return JobReadResult.Failure(JobReadStatus.InvalidUnits, units ?? "(missing)");
             }
@@ -187,10 +184,10 @@ namespace SCANjob.Format
             // Only the minor is compared here because any major that got past IsReadable is
             // treated as the current one; for example 1.5 reads with a warning, 1.2 and 1.0 read
             // silently.
-            if (minor > 2)
+            if (minor > JobSchema.Minor)
             {
                 // Same major (checked above), newer minor: readable, but extensions we don't know about are ignored.
-                warnings.Add("schema minor " + version + " is newer than 1.2");
+                warnings.Add("schema minor " + version + " is newer than " + JobSchema.Version);
             }
 
             XElement meta = root.Element("Meta");

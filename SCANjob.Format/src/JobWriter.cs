@@ -7,13 +7,9 @@ using System.Xml.Linq;
 
 namespace SCANjob.Format
 {
-    /// <summary>Writes a .scanjob container: manifest.xml, paths.xml, and an optional preview.png, deflate-compressed.</summary>
+    /// <summary>Writes a .sjob container: manifest.xml, paths.xml, and an optional preview.png, deflate-compressed.</summary>
     public static class JobWriter
     {
-        private const string MANIFEST_ENTRY = "manifest.xml";
-        private const string PATHS_ENTRY = "paths.xml";
-        private const string PREVIEW_ENTRY = "preview.png";
-
         /// <summary>Writes <paramref name="document"/> to <paramref name="filePath"/> via a temp file + rename, so a mid-write crash can't leave a half-archive.</summary>
         /// <param name="previewPng">Raw PNG bytes for preview.png; omitted or empty just skips that entry.</param>
         public static void Write(string filePath, JobDocument document, byte[] previewPng = null)
@@ -31,11 +27,11 @@ namespace SCANjob.Format
                 {
                     // The zip must be disposed before the move, since the central directory is
                     // only written on dispose; moving earlier would publish an unreadable archive.
-                    WriteEntry(zip, MANIFEST_ENTRY, BuildManifest(document));
-                    WriteEntry(zip, PATHS_ENTRY, BuildPaths(document));
+                    WriteEntry(zip, JobSchema.ManifestEntry, BuildManifest(document));
+                    WriteEntry(zip, JobSchema.PathsEntry, BuildPaths(document));
                     if (previewPng != null && previewPng.Length > 0)
                     {
-                        WriteEntry(zip, PREVIEW_ENTRY, previewPng);
+                        WriteEntry(zip, JobSchema.PreviewEntry, previewPng);
                     }
                 }
 
@@ -57,8 +53,8 @@ namespace SCANjob.Format
             // Readers reject any major other than the one they accept and warn on a minor above 2,
             // so bumping this string changes how every reader treats new files.
             XElement root = new XElement("SCANjob",
-                new XAttribute("SchemaVersion", "1.2"),
-                new XAttribute("Units", "mm"));
+                new XAttribute("SchemaVersion", JobSchema.Version),
+                new XAttribute("Units", JobSchema.Units));
 
             // PathCount is copied into the manifest so the summary read can show it without
             // opening paths.xml; it counts all paths, including any a reader later drops for
