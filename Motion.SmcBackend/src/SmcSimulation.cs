@@ -305,10 +305,10 @@ namespace Motion.SmcBackend
 
                 if (module != null)
                 {
-                    result = instance.JobBeginModule(0, 0, module, out var pin);
+                    result = instance.JobBeginModule(ModuleStartX, ModuleStartY, module, out var pin);
                     definition.Pin = pin;
                     // A null pin gives job id 0.
-                    jobId = (uint)(pin?.JobId ?? 0);
+                    jobId = pin?.JobId ?? 0;
                 }
                 else
                 {

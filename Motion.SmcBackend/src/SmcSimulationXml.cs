@@ -157,20 +157,20 @@ namespace Motion.SmcBackend
         /// only when some value uses the macro.</remarks>
         static string PinBaseDirectory(XDocument doc, XElement general, string sourceDir, List<string> list)
         {
-            var base_ = general.Element(Cfg + "BaseDirectoryPath");
+            var baseDirectory = general.Element(Cfg + "BaseDirectoryPath");
 
-            if (base_ != null)
+            if (baseDirectory != null)
             {
-                Absolutize(base_, sourceDir, list);
+                Absolutize(baseDirectory, sourceDir, list);
                 // The returned base is the value after Absolutize, so relative base paths resolve
                 // against the source folder.
-                return base_.Value.Trim();
+                return baseDirectory.Value.Trim();
             }
 
             // Looks only at leaf elements, and the match is case-sensitive, unlike HasMacro.
-            bool matter = doc.Descendants().Any(x => !x.HasElements && x.Value.Contains(BaseMacro));
+            bool usesMacro = doc.Descendants().Any(x => !x.HasElements && x.Value.Contains(BaseMacro));
 
-            if (!matter)
+            if (!usesMacro)
             {
                 return sourceDir;
             }

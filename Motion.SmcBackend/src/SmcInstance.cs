@@ -438,13 +438,13 @@ namespace Motion.SmcBackend
             lock (_gate)
             {
                 var handle = _handle;
-                double position = 0;
+                double value = 0;
                 var result = SmcResult.Of(string.Empty);
-                result = Keep(result, Call("slsc_cfg_get_mark_speed", () => SCANmotionControl.slsc_cfg_get_mark_speed(handle, out position))); v.MarkSpeed = position;
-                result = Keep(result, Call("slsc_cfg_get_jump_speed", () => SCANmotionControl.slsc_cfg_get_jump_speed(handle, out position))); v.JumpSpeed = position;
-                result = Keep(result, Call("slsc_cfg_get_min_mark_speed", () => SCANmotionControl.slsc_cfg_get_min_mark_speed(handle, out position))); v.MinMarkSpeed = position;
-                result = Keep(result, Call("slsc_cfg_get_corner_tolerance", () => SCANmotionControl.slsc_cfg_get_corner_tolerance(handle, out position))); v.CornerTolerance = position;
-                result = Keep(result, Call("slsc_cfg_get_line_tolerance", () => SCANmotionControl.slsc_cfg_get_line_tolerance(handle, out position))); v.LineTolerance = position;
+                result = Keep(result, Call("slsc_cfg_get_mark_speed", () => SCANmotionControl.slsc_cfg_get_mark_speed(handle, out value))); v.MarkSpeed = value;
+                result = Keep(result, Call("slsc_cfg_get_jump_speed", () => SCANmotionControl.slsc_cfg_get_jump_speed(handle, out value))); v.JumpSpeed = value;
+                result = Keep(result, Call("slsc_cfg_get_min_mark_speed", () => SCANmotionControl.slsc_cfg_get_min_mark_speed(handle, out value))); v.MinMarkSpeed = value;
+                result = Keep(result, Call("slsc_cfg_get_corner_tolerance", () => SCANmotionControl.slsc_cfg_get_corner_tolerance(handle, out value))); v.CornerTolerance = value;
+                result = Keep(result, Call("slsc_cfg_get_line_tolerance", () => SCANmotionControl.slsc_cfg_get_line_tolerance(handle, out value))); v.LineTolerance = value;
                 slsc_BlendModes blend = slsc_BlendModes.slsc_BlendModes_Deactivated;
                 result = Keep(result, Call("slsc_cfg_get_blend_mode", () => SCANmotionControl.slsc_cfg_get_blend_mode(handle, out blend))); v.Blend = (SmcBlend)blend;
                 slsc_TrajectoryOrder order = slsc_TrajectoryOrder.slsc_Order2;
@@ -591,27 +591,27 @@ namespace Motion.SmcBackend
                 var result = SmcResult.Of(string.Empty);
                 double value = 0;
                 ushort? ext1 = null;
-                ushort? ext2 = null;
-                double? analogOne = null;
-                double? analogTwo = null;
+                ushort? laser = null;
+                double? analog0 = null;
+                double? analog1 = null;
 
                 var call = Call("slsc_ctrl_read_signal", () => SCANmotionControl.slsc_ctrl_read_signal(handle, slsc_MeasurementSignal.slsc_MeasurementSignal_DigitalInput_Ext1, out value));
                 if (call.Success) ext1 = ToWord(value);
                 result = Keep(result, call);
 
                 call = Call("slsc_ctrl_read_signal", () => SCANmotionControl.slsc_ctrl_read_signal(handle, slsc_MeasurementSignal.slsc_MeasurementSignal_DigitalInput_Laser, out value));
-                if (call.Success) ext2 = ToWord(value);
+                if (call.Success) laser = ToWord(value);
                 result = Keep(result, call);
 
                 call = Call("slsc_ctrl_read_signal", () => SCANmotionControl.slsc_ctrl_read_signal(handle, slsc_MeasurementSignal.slsc_MeasurementSignal_AnalogInput_0, out value));
-                if (call.Success) analogOne = value;
+                if (call.Success) analog0 = value;
                 result = Keep(result, call);
 
                 call = Call("slsc_ctrl_read_signal", () => SCANmotionControl.slsc_ctrl_read_signal(handle, slsc_MeasurementSignal.slsc_MeasurementSignal_AnalogInput_1, out value));
-                if (call.Success) analogTwo = value;
+                if (call.Success) analog1 = value;
                 result = Keep(result, call);
 
-                snapshot = new SmcInputValues(ext1, ext2, analogOne, analogTwo, result.Success ? null : result.ToString());
+                snapshot = new SmcInputValues(ext1, laser, analog0, analog1, result.Success ? null : result.ToString());
                 return result;
             }
         }
@@ -786,10 +786,7 @@ namespace Motion.SmcBackend
         SmcIdentity ReadIdentity()
         {
             var id = new SmcIdentity();
-            string text;
-            SmcResult result;
-            text = LibraryVersion(out result);
-            id.Version = text ?? string.Empty;
+            id.Version = LibraryVersion(out _) ?? string.Empty;
             lock (_gate)
             {
                 var handle = _handle;
