@@ -26,11 +26,11 @@ namespace UI.ViewKit
     {
         public const string FamilyWin11 = "Win11";
         public const string FamilyOffice2019 = "Office2019";
-        public const string DefaultFamily = "Win11";
+        public const string DefaultFamily = FamilyWin11;
         private static readonly ThemeFamilyChoice[] Families = new[]
         {
-            new ThemeFamilyChoice("Win11", "Windows 11", "Win11Light", "Win11Dark"),
-            new ThemeFamilyChoice("Office2019", "Office 2019", "Office2019White", "Office2019Black")
+            new ThemeFamilyChoice(FamilyWin11, "Windows 11", "Win11Light", "Win11Dark"),
+            new ThemeFamilyChoice(FamilyOffice2019, "Office 2019", "Office2019White", "Office2019Black")
         };
 
         public static event EventHandler ThemeChanged;
